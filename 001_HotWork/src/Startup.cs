@@ -1,9 +1,13 @@
 /*
  * Registers MVC controllers with views and the data context, then builds the request pipeline.
- * Before any request is handled, it records the shared Common Documents folder in DataService.
+ * Before any request is handled, it records the shared Common Documents folder in DataService and
+ * makes sure the database and its question bank exist.
  * URLs with no controller or action fall back to Home/Index.
  */
 using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
 using Data;
 using Hotwork;
 using Microsoft.AspNetCore.Builder;
@@ -36,6 +40,20 @@ namespace HotWork
             // folder.
             string baseFolderPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments);
             DataService.BaseFolderPath = baseFolderPath;
+            // The database folder must exist before the first connection; Index and Score write to
+            // UserFiles. A new database gets its schema and the question bank from questions.json.
+            Directory.CreateDirectory(baseFolderPath + @"\HotWork\Data\");
+            Directory.CreateDirectory(baseFolderPath + @"\HotWork\UserFiles\");
+            using (var scope = app.ApplicationServices.CreateScope())
+            {
+                var context = scope.ServiceProvider.GetRequiredService<HWDataContext>();
+                if (context.Database.EnsureCreated())
+                {
+                    var questionsFile = Path.Combine(env.ContentRootPath, "questions.json");
+                    context.Questions.AddRange(JsonSerializer.Deserialize<List<Question>>(File.ReadAllText(questionsFile))!);
+                    context.SaveChanges();
+                }
+            }
             // Development shows detailed error pages; every other environment sends errors to
             // /Home/Error and adds HSTS.
             if (env.IsDevelopment())

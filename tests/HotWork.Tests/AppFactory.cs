@@ -1,0 +1,44 @@
+using Data;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Extensions.DependencyInjection;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace HotWork.Tests;
+
+/// <summary>
+/// Runs the real Program, Startup and controller in a fresh working folder that holds a copy of
+/// 001_HotWork/src's content, so every factory starts on a new database.
+/// </summary>
+public class AppFactory : WebApplicationFactory<Program>
+{
+    public string Folder { get; } = Path.Combine(Path.GetTempPath(), "hotwork-tests", Guid.NewGuid().ToString());
+
+    public AppFactory()
+    {
+        var source = AppContext.BaseDirectory;
+        while (!Directory.Exists(Path.Combine(source, "001_HotWork", "src")))
+            source = Path.GetDirectoryName(source)!;
+        source = Path.Combine(source, "001_HotWork", "src");
+        foreach (var file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
+        {
+            var relative = Path.GetRelativePath(source, file);
+            if (relative.StartsWith("bin") || relative.StartsWith("obj")) continue;
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(Folder, relative))!);
+            File.Copy(file, Path.Combine(Folder, relative));
+        }
+        Directory.CreateDirectory(Path.Combine(Folder, "wwwroot", "userphoto"));
+        Directory.SetCurrentDirectory(Folder);
+    }
+
+    protected override void ConfigureWebHost(IWebHostBuilder builder) => builder.UseContentRoot(Folder);
+
+    public HttpClient Client() => CreateClient(new WebApplicationFactoryClientOptions { AllowAutoRedirect = false });
+
+    public T Db<T>(Func<HWDataContext, T> query)
+    {
+        using var scope = Services.CreateScope();
+        return query(scope.ServiceProvider.GetRequiredService<HWDataContext>());
+    }
+}
