@@ -40,10 +40,12 @@ namespace HotWork
             // folder.
             string baseFolderPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments);
             DataService.BaseFolderPath = baseFolderPath;
-            // The database folder must exist before the first connection; Index and Score write to
-            // UserFiles. A new database gets its schema and the question bank from questions.json.
-            Directory.CreateDirectory(baseFolderPath + @"\HotWork\Data\");
-            Directory.CreateDirectory(baseFolderPath + @"\HotWork\UserFiles\");
+            // The folder of the database file must exist before the first connection, and Index and
+            // Score write to UserFiles. Where the paths hold no folder (backslashes on Linux), the
+            // files lie in the working folder. A new database gets its schema and the question bank
+            // from questions.json.
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(baseFolderPath + @"\HotWork\Data\HWData.db"))!);
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(baseFolderPath + @"\HotWork\UserFiles\hotworkreport.csv"))!);
             using (var scope = app.ApplicationServices.CreateScope())
             {
                 var context = scope.ServiceProvider.GetRequiredService<HWDataContext>();

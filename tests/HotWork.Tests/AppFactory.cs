@@ -36,6 +36,26 @@ public class AppFactory : WebApplicationFactory<Program>
 
     public HttpClient Client() => CreateClient(new WebApplicationFactoryClientOptions { AllowAutoRedirect = false });
 
+    public Task<HttpResponseMessage> Post(HttpClient client, string url, Dictionary<string, string> fields)
+        => client.PostAsync(url, new FormUrlEncodedContent(fields));
+
+    public static Dictionary<string, string> AdminFields() => new()
+    {
+        ["Id"] = "1", ["Password"] = "secret", ["CompanyName"] = "Acme Ltd", ["Address3"] = "North Site",
+        ["SiteContactName"] = "Sam Site", ["EmergencyTelephoneNumber"] = "0100 999", ["TestLifeSpanMonths"] = "12",
+        ["PassMark"] = "7", ["NumberOfQuestions"] = "10", ["CompanyLogo1"] = "LOGO1.JPG",
+    };
+
+    /// <summary>Sets the site up as an admin would, then opens the intro screen.</summary>
+    public async Task<HttpClient> Ready()
+    {
+        var client = Client();
+        await client.GetAsync("/");
+        await Post(client, "/Home/UpdateAdmin", AdminFields());
+        await client.GetAsync("/");
+        return client;
+    }
+
     public T Db<T>(Func<HWDataContext, T> query)
     {
         using var scope = Services.CreateScope();

@@ -1,0 +1,71 @@
+using System.Drawing;
+using System.Drawing.Imaging;
+
+namespace HotWork.Tests;
+
+public class AdminTests
+{
+    [Fact]
+    public async Task UpdateAdminSavesSettingsAndRescalesUploadedLogo()
+    {
+        using var app = new AppFactory();
+        var client = app.Client();
+        await client.GetAsync("/");
+        var form = new MultipartFormDataContent();
+        foreach (var field in AppFactory.AdminFields())
+            form.Add(new StringContent(field.Value), field.Key);
+        var logo = new MemoryStream();
+        new Bitmap(600, 400).Save(logo, ImageFormat.Jpeg);
+        form.Add(new ByteArrayContent(logo.ToArray()), "Image", "logo.jpg");
+
+        var response = await client.PostAsync("/Home/UpdateAdmin", form);
+
+        Assert.Equal("EditAdmin", response.Headers.Location!.ToString());
+        var admin = app.Db(c => c.Admins.Single());
+        Assert.Equal("Acme Ltd", admin.CompanyName);
+        var saved = Directory.GetFiles("wwwroot/resources", "*-*.JPG").Single();
+        using var image = Image.FromFile(saved);
+        Assert.True(image.Width <= 300 && image.Height <= 100);
+    }
+
+    [Fact]
+    public async Task LoginAcceptsTheRightPasswordOnly()
+    {
+        using var app = new AppFactory();
+        var client = await app.Ready();
+
+        var right = await app.Post(client, "/Home/ProcessLogin", new() { ["Password"] = "secret" });
+        var wrong = await app.Post(client, "/Home/ProcessLogin", new() { ["Password"] = "guess" });
+
+        Assert.Equal("EditAdmin", right.Headers.Location!.ToString());
+        Assert.Contains("action=\"/Home/ProcessLogin\"", await wrong.Content.ReadAsStringAsync());
+    }
+
+    [Fact]
+    public async Task IndexShowsIntroOnlyWhenEverySettingIsFilled()
+    {
+        using var app = new AppFactory();
+        var client = await app.Ready();
+
+        var intro = await client.GetAsync("/");
+        app.Db(c => { c.Admins.Single().SiteContactName = ""; return c.SaveChanges(); });
+        var missing = await client.GetAsync("/");
+
+        Assert.Contains("Welcome", await intro.Content.ReadAsStringAsync());
+        Assert.Equal("Home/EditAdmin", missing.Headers.Location!.ToString());
+    }
+
+    [Fact]
+    public async Task UpdateAdminWithoutPasswordShowsTheErrorPage()
+    {
+        using var app = new AppFactory();
+        var client = app.Client();
+        await client.GetAsync("/");
+        var fields = AppFactory.AdminFields();
+        fields["Password"] = "";
+
+        var response = await app.Post(client, "/Home/UpdateAdmin", fields);
+
+        Assert.Contains("An error occurred", await response.Content.ReadAsStringAsync());
+    }
+}
