@@ -1,6 +1,7 @@
 using Data;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Data.Sqlite;
 using Microsoft.Extensions.DependencyInjection;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -24,11 +25,13 @@ public class AppFactory : WebApplicationFactory<Program>
         foreach (var file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
         {
             var relative = Path.GetRelativePath(source, file);
-            if (relative.StartsWith("bin") || relative.StartsWith("obj")) continue;
+            if (relative.StartsWith("bin") || relative.StartsWith("obj") || relative.StartsWith('\\')) continue;
             Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(Folder, relative))!);
             File.Copy(file, Path.Combine(Folder, relative));
         }
         Directory.CreateDirectory(Path.Combine(Folder, "wwwroot", "userphoto"));
+        // The database path is relative, so pooled connections of an earlier folder must go.
+        SqliteConnection.ClearAllPools();
         Directory.SetCurrentDirectory(Folder);
     }
 
@@ -54,6 +57,31 @@ public class AppFactory : WebApplicationFactory<Program>
         await Post(client, "/Home/UpdateAdmin", AdminFields());
         await client.GetAsync("/");
         return client;
+    }
+
+    /// <summary>Registers a candidate on a set-up site.</summary>
+    public async Task<HttpClient> Candidate()
+    {
+        var client = await Ready();
+        await Post(client, "/Home/NewCandidate", new()
+        {
+            ["CandidateId"] = "0", ["FirstName"] = "Jo", ["LastName"] = "Welder", ["Company"] = "Sparks Ltd",
+            ["Email"] = "jo@example.com", ["UserName"] = "07000 000000", ["UsesA"] = "false",
+        });
+        return client;
+    }
+
+    /// <summary>Starts a quiz, ticks every right answer (or none), and opens the score.</summary>
+    public async Task<HttpResponseMessage> SitQuiz(HttpClient client, bool right, string start = "/Home/Quiz")
+    {
+        await client.GetAsync(start);
+        Db(c =>
+        {
+            foreach (var answer in c.QuizSessionDetailAnswers)
+                answer.IsSelected = right && c.Answers.Single(a => a.AnswerId == answer.AnswerId).IsCorrect;
+            return c.SaveChanges();
+        });
+        return await client.GetAsync("/Home/Score");
     }
 
     public T Db<T>(Func<HWDataContext, T> query)
