@@ -23,20 +23,34 @@ public class AdminTests
         Assert.Equal("EditAdmin", response.Headers.Location!.ToString());
         var admin = app.Db(c => c.Admins.Single());
         Assert.Equal("Acme Ltd", admin.CompanyName);
-        var saved = Directory.GetFiles("wwwroot/resources", "*-*.JPG").Single();
-        using var image = Image.FromFile(saved);
+        using var image = Image.FromFile("wwwroot/resources/" + admin.CompanyLogo1);
         Assert.True(image.Width <= 300 && image.Height <= 100);
+    }
+
+    [Fact]
+    public async Task ChosenInsurerLogoSurvivesTheStartScreen()
+    {
+        using var app = new AppFactory();
+        var client = await app.Ready();
+
+        await client.GetAsync("/Home/ChangeLogoTo/Member2.png");
+        var intro = await client.GetAsync("/");
+
+        Assert.Contains("/resources/member-logos/Member2.png", await intro.Content.ReadAsStringAsync());
+        Assert.Equal("member-logos/Member2.png", app.Db(c => c.Admins.Single()).CompanyLogo2);
     }
 
     [Fact]
     public async Task LoginAcceptsTheRightPasswordOnly()
     {
         using var app = new AppFactory();
+        var noAdmin = await app.Post(app.Client(), "/Home/ProcessLogin", new() { ["Password"] = "secret" });
         var client = await app.Ready();
 
         var right = await app.Post(client, "/Home/ProcessLogin", new() { ["Password"] = "secret" });
         var wrong = await app.Post(client, "/Home/ProcessLogin", new() { ["Password"] = "guess" });
 
+        Assert.Contains("An error occurred while processing your request", await noAdmin.Content.ReadAsStringAsync());
         Assert.Equal("EditAdmin", right.Headers.Location!.ToString());
         Assert.Contains("action=\"/Home/ProcessLogin\"", await wrong.Content.ReadAsStringAsync());
     }

@@ -72,9 +72,9 @@ public class AppFactory : WebApplicationFactory<Program>
     }
 
     /// <summary>Starts a quiz, ticks every right answer (or none), and opens the score.</summary>
-    public async Task<HttpResponseMessage> SitQuiz(HttpClient client, bool right, string start = "/Home/Quiz")
+    public async Task<HttpResponseMessage> SitQuiz(HttpClient client, bool right)
     {
-        await client.GetAsync(start);
+        await client.GetAsync("/Home/Quiz");
         Db(c =>
         {
             foreach (var answer in c.QuizSessionDetailAnswers)

@@ -76,6 +76,21 @@ public class CandidateTests
     }
 
     [Fact]
+    public async Task TryAgainCountsTheAttemptAndStartsANewQuiz()
+    {
+        using var app = new AppFactory();
+        var client = await app.Candidate();
+        await app.SitQuiz(client, right: false);
+
+        var again = await client.GetAsync("/Home/TryAgain");
+        await app.SitQuiz(client, right: true);
+
+        Assert.Equal("Quiz", again.Headers.Location!.ToString());
+        Assert.Equal(2, app.Db(c => c.QuizSessionHeaders.Count(h => h.CandidateId == 1)));
+        Assert.Equal("2", File.ReadAllLines(Report)[1].Split(',')[5]);
+    }
+
+    [Fact]
     public async Task CertShowsTheCertificate()
     {
         using var app = new AppFactory();

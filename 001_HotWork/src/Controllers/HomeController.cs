@@ -141,7 +141,8 @@ public class HomeController : Controller
             else
             {
              this._logger.LogInformation($"Branding not present {ResourcesFilePath + insurerSession}");    
-                DataService.InsurerLogoName = "GenericInsuranceLogo.png";
+                var storedLogo = _context.Admins.Select(o => o.CompanyLogo2).FirstOrDefault();
+                DataService.InsurerLogoName = string.IsNullOrEmpty(storedLogo) ? "GenericInsuranceLogo.png" : storedLogo;
             }
 
             DataService.CompanyLogoName = "LOGO1.JPG";
@@ -294,8 +295,8 @@ public class HomeController : Controller
                 Guid g = Guid.NewGuid();
                 var filename = $"{g}".Replace("{", "").Replace("}", "");
                 var fulllogopath = LogoFilePath.Replace("LOGO1", filename);
-                a.CompanyLogo1 = filename + ".jpg";
-                DataService.CompanyLogoName = filename + ".jpg";
+                a.CompanyLogo1 = filename + ".JPG";
+                DataService.CompanyLogoName = filename + ".JPG";
                 using (var filestream = new FileStream(fulllogopath, FileMode.Create))
                 {
                     a.Image.CopyTo(filestream);
@@ -614,7 +615,7 @@ public class HomeController : Controller
         var admin = _context.Admins.FirstOrDefault();
         if (admin == null)
         {
-            return View(new ErrorViewModel { RequestId = Activity.Current?.Id ?? HttpContext.TraceIdentifier });
+            return View("Error", new ErrorViewModel { RequestId = Activity.Current?.Id ?? HttpContext.TraceIdentifier });
         }
         else
         {
@@ -804,7 +805,8 @@ public class HomeController : Controller
 
     public IActionResult TryAgain()
     {
-        return null;
+        DataService.NumberOfAttempts++;
+        return Redirect("Quiz");
     }
 
     public IActionResult Photo()
