@@ -25,35 +25,38 @@ namespace HotWork
         {
             try {
                 // All four paths must load as images; any failure at any step lands in the catch
-                // below.
-                Image image = Image.FromFile(sNewImage);
-                Image InsurerImage = Image.FromFile(sInsurerLogo);
-                Image UserImage = Image.FromFile(sUserPhoto);
-                Image CompanyImage = Image.FromFile(sLogo1);
+                // below. Every image, the graphics, the font and the formats are disposed on the way
+                // out, which releases the files.
+                using Image image = Image.FromFile(sNewImage);
+                using Image InsurerImage = Image.FromFile(sInsurerLogo);
+                using Image UserImage = Image.FromFile(sUserPhoto);
+                using Image CompanyImage = Image.FromFile(sLogo1);
 
-                Font fnt = new Font("Arial", 28, FontStyle.Bold | FontStyle.Italic, GraphicsUnit.Pixel);
+                using Font fnt = new Font("Arial", 28, FontStyle.Bold | FontStyle.Italic, GraphicsUnit.Pixel);
 
-                Graphics graphics = Graphics.FromImage(image);
+                using Graphics graphics = Graphics.FromImage(image);
                 // The date shows the day, the full month name and a four-digit year, formatted
                 // with the current culture.
                 var sJobDate = DateTime.Now.ToString("dd MMMM yyyy");
                 int iExpiryMonths = 12;
-                // A null or empty value falls back to twelve months. Text that is not a number
-                // makes TryParse set iExpiryMonths to 0, so the expiry date equals the issue date.
+                // A null or empty value, or text that is not a number, falls back to twelve months.
                 // For example, "6" gives an expiry six months from today.
                 if(string.IsNullOrEmpty(ExpiryMonths))
                 {
                     ExpiryMonths = "12";
                 }
-                int.TryParse(ExpiryMonths,out iExpiryMonths);
+                if(!int.TryParse(ExpiryMonths,out iExpiryMonths))
+                {
+                    iExpiryMonths = 12;
+                }
                 var sJobExpireDate = DateTime.Now.AddMonths(Convert.ToInt32(iExpiryMonths)).ToString("dd MMMM yyyy");
-                StringFormat format = new StringFormat();
+                using StringFormat format = new StringFormat();
                 format.Alignment = StringAlignment.Center;
                 format.LineAlignment = StringAlignment.Center;
 
                 // Centres text horizontally only, so each string starts at the top edge of its
                 // rectangle.
-                StringFormat format2 = new StringFormat();
+                using StringFormat format2 = new StringFormat();
                 format2.Alignment = StringAlignment.Center;
                 // The right column runs from x=400 to the full width; WIDE=1240, for example,
                 // gives a box 840 pixels wide. The contact name goes at y=590 and the number at
@@ -93,9 +96,9 @@ namespace HotWork
                 // Both logos are fitted inside 300×100 at y=1600. The insurer logo sits at x=70,
                 // and the company logo ends 75 pixels from the right edge, placed using its scaled
                 // width.
-                Image newInsurerImage = ScaleImage(InsurerImage, 300, 100);
+                using Image newInsurerImage = ScaleImage(InsurerImage, 300, 100);
                 graphics.DrawImage(newInsurerImage, new PointF(70, 1600));
-                Image newCompanyImage = ScaleImage(CompanyImage, 300, 100);
+                using Image newCompanyImage = ScaleImage(CompanyImage, 300, 100);
                 graphics.DrawImage(newCompanyImage, new PointF(WIDE - newCompanyImage.Width-75, 1600));
                 // The photo is drawn at its own size, with no scaling.
                 graphics.DrawImage(UserImage, new PointF(160, 160));
@@ -121,10 +124,10 @@ namespace HotWork
                 var ratioY = (double)maxHeight / image.Height;
                 var ratio = Math.Min(ratioX, ratioY);
 
-                // Casting truncates the sizes, so a very thin image can produce a zero side; the
-                // Bitmap constructor then throws, and the catch below handles it.
-                var newWidth = (int)(image.Width * ratio);
-                var newHeight = (int)(image.Height * ratio);
+                // Casting truncates the sizes, so a very thin image keeps a side of one pixel
+                // rather than zero.
+                var newWidth = Math.Max(1, (int)(image.Width * ratio));
+                var newHeight = Math.Max(1, (int)(image.Height * ratio));
 
                 var newImage = new Bitmap(newWidth, newHeight);
                 using (var graphics = Graphics.FromImage(newImage))
@@ -141,22 +144,25 @@ namespace HotWork
             }
         }
         /// <summary>
-        /// Overwrites the file at ImagePath with a copy fitted to the box. Errors go to the console
-        /// and are not thrown.
+        /// Overwrites the file at ImagePath with a copy fitted to the box, in the file's own format.
+        /// Errors go to the console and are not thrown.
         /// </summary>
         public static void RescaleDiskImage(string ImagePath, int maxWidth, int maxHeight)
         {
             try
             {
                 Image originalImage = null;
+                ImageFormat format = null;
                 using (Image originalImage1 = Image.FromFile(ImagePath))
                 {
+                    format = originalImage1.RawFormat;
                     // The scaled copy is made inside the using block, so the file that
                     // Image.FromFile holds open is released before Save writes to the same path.
                     Image image = ScaleImage(originalImage1, maxWidth, maxHeight);
                     originalImage = image;
                 }
-                originalImage.Save(ImagePath);
+                using (originalImage)
+                    originalImage.Save(ImagePath, format);
             }
             catch (Exception ex)
             {

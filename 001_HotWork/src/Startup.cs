@@ -32,6 +32,9 @@ namespace HotWork
             services.AddControllersWithViews();
             // Registered with no options passed here.
             services.AddDbContext<HWDataContext>();
+            // The admin's login is kept in the session.
+            services.AddDistributedMemoryCache();
+            services.AddSession();
         }
 
         public void Configure(IApplicationBuilder app, IWebHostEnvironment env)
@@ -72,6 +75,7 @@ namespace HotWork
             // Authorization sits between routing and endpoints so it can see the matched route.
             app.UseStaticFiles();
             app.UseRouting();
+            app.UseSession();
             app.UseAuthorization();
             app.UseEndpoints(endpoints =>
             {

@@ -70,7 +70,7 @@ public class CandidateTests
         Assert.Contains("You scored 10 of 10", await pass.Content.ReadAsStringAsync());
         var report = File.ReadAllLines(Report);
         Assert.StartsWith("CandidateId,FirstName,LastName", report[0]);
-        Assert.StartsWith("1,Jo,Welder,", report[1]);
+        Assert.StartsWith("1,\"Jo\",\"Welder\",", report[1]);
         Assert.True(File.Exists(@"\HotWork\UserFiles\certificate_1.jpg"));
         Assert.True(File.Exists("wwwroot/userphoto/certificate_1.jpg"));
     }

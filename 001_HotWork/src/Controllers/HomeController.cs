@@ -1,5 +1,6 @@
 using Data;
 using Hotwork;
+using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.EntityFrameworkCore;
 using System.Diagnostics;
@@ -66,8 +67,12 @@ public class HomeController : Controller
     }
 
 
+    // Set by a right password, or by Index while the settings are not all filled in.
+    private bool AdminSignedIn() => HttpContext.Session.GetString("Admin") != null;
+
     public IActionResult ChangeLogoTo(string id)
     {
+        if (!AdminSignedIn()) return Redirect("~/Home/Login");
         DataService.InsurerLogoName = "member-logos/"+ id;
         try {
             var admins = _context.Admins.FirstOrDefault();
@@ -107,6 +112,7 @@ public class HomeController : Controller
             _context.SaveChanges();
 
             _context.Candidates.RemoveRange(_context.Candidates);
+            _context.SaveChanges();
             this._logger.LogInformation("Resetting QSH records.");
 
             if (_context.Admins.Count() > 1) {
@@ -197,6 +203,9 @@ public class HomeController : Controller
                 DataService.PassMark = admin2.PassMark;
             }
 
+            // Until every setting is filled in, whoever opens the site is setting it up; once
+            // they are, the start screen below ends the admin's session.
+            HttpContext.Session.SetString("Admin", "SETUP");
             if (string.IsNullOrEmpty(admin2.Password) && admin2 != null)
             {
                 _logger.LogInformation("NO_ADMIN_PASSWORD -> Go to Admin Setup page");
@@ -207,7 +216,7 @@ public class HomeController : Controller
             if (string.IsNullOrEmpty(admin2.CompanyName))
             {
                 _logger.LogInformation("NO_COMPANY_NAME -> Go to company details");
-                DataService.CurrentState = "NO_ADMIN_PASSWORD";
+                DataService.CurrentState = "NO_COMPANY_NAME";
                 return Redirect("Home/EditAdmin");
             }
 
@@ -233,6 +242,7 @@ public class HomeController : Controller
             }
 
             DataService.CurrentState = "OPERATING_MODE";
+            HttpContext.Session.Remove("Admin");
             DataService.CurrentUserId = 0;
             DataService.CurrentUser = String.Empty;
             DataService.NumberOfAttempts = 0;
@@ -252,6 +262,7 @@ public class HomeController : Controller
 
     public IActionResult EditAdmin()
     {
+        if (!AdminSignedIn()) return Redirect("~/Home/Login");
         try
         {
 
@@ -282,6 +293,7 @@ public class HomeController : Controller
     [HttpPost]
     public IActionResult UpdateAdmin(AdminViewModel a)
     {
+        if (!AdminSignedIn()) return Redirect("~/Home/Login");
         if(string.IsNullOrEmpty(a.CompanyLogo2)) {
             a.CompanyLogo2 = DataService.InsurerLogoName;
         }
@@ -596,14 +608,17 @@ public class HomeController : Controller
 
     public IActionResult ExitWebServerProcess()
     {
+        if (!AdminSignedIn()) return Redirect("~/Home/Login");
 
         try
         {
             var currentProcess = Process.GetCurrentProcess();
             currentProcess.Kill();
         }
-        catch
+        catch (Exception e)
         {
+            _logger.LogError(e.Message);
+            return View("Error101", "An error occurred" + e.Message);
         }
         
         return Redirect("./Error101");
@@ -621,6 +636,7 @@ public class HomeController : Controller
         {
             if (admin.Password == p.Password)
             {
+                HttpContext.Session.SetString("Admin", "LOGIN");
                 return Redirect("EditAdmin");
             }
             else
@@ -637,6 +653,10 @@ public class HomeController : Controller
         var header = _context.QuizSessionHeaders.Where(o => o.QuizSessionHeaderId == DataService.CurrentQuizSessionHeaderId)
         .Include("QuizSessionDetails")
         .FirstOrDefault();
+        if (header == null)
+        {
+            return Redirect("Intro/Intro");
+        }
 
         var candidate = _context.Candidates.Where(o => o.CandidateId == DataService.CurrentUserId).FirstOrDefault();
 
@@ -712,17 +732,18 @@ public class HomeController : Controller
             attempt = DataService.NumberOfAttempts.Value + 1;
         }
 
+        Func<string, string> quoted = v => "\"" + v?.Replace("\"", "\"\"") + "\"";
         string s = string.Format("{1},{2},{3},{4},{5},{6},{7},{8},certificate_{9}.jpg,{10},{11},{12},{0}", Environment.NewLine,
         scoreVM.Candidate.CandidateId,
-        scoreVM.Candidate.FirstName,
-        scoreVM.Candidate.LastName,
+        quoted(scoreVM.Candidate.FirstName),
+        quoted(scoreVM.Candidate.LastName),
         scoreVM.Candidate.PhotoUri,
         scoreVM.Mark,
         attempt,
         DateTime.Now,
-        scoreVM.Candidate.Company,
+        quoted(scoreVM.Candidate.Company),
         scoreVM.Candidate.CandidateId,
-        scoreVM.Candidate.UserName,
+        quoted(scoreVM.Candidate.UserName),
         DataService.NumberOfQuestions,
         DataService.PassMark
 
@@ -768,7 +789,7 @@ public class HomeController : Controller
             result = CertificateFactory.MakeCertificate(width, height, name, signature,
             company, site, stele, certfile, logofile,
             candidateFilePath, companyFilePath, montsVal, finalpath);
-            System.IO.File.Copy(finalpath, "./wwwroot/userphoto/certificate_" + candidate.CandidateId.ToString() + ".jpg");
+            System.IO.File.Copy(finalpath, "./wwwroot/userphoto/certificate_" + candidate.CandidateId.ToString() + ".jpg", true);
 
         }
         catch (Exception err)
@@ -814,7 +835,7 @@ public class HomeController : Controller
         _logger.LogInformation("Photo");
         var c = _context.Candidates.Where(o => o.CandidateId == DataService.CurrentUserId).FirstOrDefault();
 
-        if (string.IsNullOrEmpty(c.PhotoUri))
+        if (string.IsNullOrEmpty(c?.PhotoUri))
         {
             ViewData["PhotoUri"] = "~/resources/PhotoBlank.jpg";
 
@@ -858,12 +879,12 @@ public class HomeController : Controller
                         var targetWidth = 200.0f;
                         var targetHeight = 300.00f;
 
-                        System.Drawing.Image image = System.Drawing.Image.FromStream(stream);
+                        using System.Drawing.Image image = System.Drawing.Image.FromStream(stream);
 
                         var width = image.Width;
                         var height = image.Height;
 
-                        var bitmap = new System.Drawing.Bitmap(200, 300);
+                        using var bitmap = new System.Drawing.Bitmap(200, 300);
                         var g2 = Graphics.FromImage(bitmap);
 
 
@@ -894,6 +915,7 @@ public class HomeController : Controller
 
 
 
+                        g2.Dispose();
                         candidate.PhotoUri = filename + ".jpg";
                         _logger.LogInformation(UserPhotoFilePath + filename + ".jpg");
                         bitmap.Save(UserPhotoFilePath + filename + ".jpg", ImageFormat.Jpeg);
