@@ -10,7 +10,7 @@ namespace HotWork.Tests;
 
 /// <summary>
 /// Runs the real Program, Startup and controller in a fresh working folder that holds a copy of
-/// 001_HotWork/src's content, so every factory starts on a new database.
+/// HotWork/src's content, so every factory starts on a new database.
 /// </summary>
 public class AppFactory : WebApplicationFactory<Program>
 {
@@ -19,9 +19,9 @@ public class AppFactory : WebApplicationFactory<Program>
     public AppFactory()
     {
         var source = AppContext.BaseDirectory;
-        while (!Directory.Exists(Path.Combine(source, "001_HotWork", "src")))
+        while (!Directory.Exists(Path.Combine(source, "HotWork", "src")))
             source = Path.GetDirectoryName(source)!;
-        source = Path.Combine(source, "001_HotWork", "src");
+        source = Path.Combine(source, "HotWork", "src");
         foreach (var file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
         {
             var relative = Path.GetRelativePath(source, file);
