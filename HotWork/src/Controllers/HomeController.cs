@@ -510,7 +510,7 @@ public class HomeController : Controller
             _context.QuizSessionDetails.Update(qsda);
             _context.SaveChanges();
 
-            var quizViewModel = new QuizViewModel2(_context, DataService.CurrentQuizSessionHeaderId.Value, DataService.CurrentQuestionNumber.Value);
+            var quizViewModel = new QuizViewModel(_context, DataService.CurrentQuizSessionHeaderId.Value, DataService.CurrentQuestionNumber.Value);
 
             var quizHelperItem = new QuizHelperItem
             {
@@ -547,11 +547,11 @@ public class HomeController : Controller
                 return Redirect("Intro/Intro");
             }
 
-            QuizViewModel2 vm = null;
+            QuizViewModel vm = null;
 
             if (Id == 0 || Id == null)
             {
-                vm = new QuizViewModel2(_context);
+                vm = new QuizViewModel(_context);
                 var NumberOfQuestions = DataService.NumberOfQuestions;
                 var PassMark = DataService.PassMark;
                 int Numbquestions = 0;
@@ -572,7 +572,7 @@ public class HomeController : Controller
             }
             else
             {
-                vm = new QuizViewModel2(_context, DataService.CurrentQuizSessionHeaderId.Value, Id.Value);
+                vm = new QuizViewModel(_context, DataService.CurrentQuizSessionHeaderId.Value, Id.Value);
             }
 
 
@@ -668,7 +668,7 @@ public class HomeController : Controller
         for (var i = 1; i <= header.NumberOfQuestions; i++)
         {
 
-            var quizViewModel = new QuizViewModel2(_context, DataService.CurrentQuizSessionHeaderId.Value,
+            var quizViewModel = new QuizViewModel(_context, DataService.CurrentQuizSessionHeaderId.Value,
             i);
 
             if (quizViewModel.AnswerHelperItems.Where(x => x.IsSelected && x.IsCorrect).Any())

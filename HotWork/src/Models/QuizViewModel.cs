@@ -42,7 +42,7 @@ namespace HotWork.Models
         public List<AnswerHelperItem> AnswerHelperItems { get; set; } = new List<AnswerHelperItem>();
     }
 
-    public class QuizViewModel2
+    public class QuizViewModel
     {
         /// <summary>
         /// Set only by the constructors that take a context; after the parameterless one it stays
@@ -60,11 +60,11 @@ namespace HotWork.Models
         public List<Answer> Answers { get; set; } = null!;
         public List<AnswerHelperItem> AnswerHelperItems { get; set; } = null!;
 
-        public QuizViewModel2()
+        public QuizViewModel()
         {
             CurrentQuestionId = 0;
         }
-        public QuizViewModel2(HWDataContext context)
+        public QuizViewModel(HWDataContext context)
         {
             _context = context;
         }
@@ -72,7 +72,7 @@ namespace HotWork.Models
         /// The header must exist and hold a detail at this sequence number; otherwise
         /// FirstOrDefault returns null and the next dereference throws.
         /// </summary>
-        public QuizViewModel2(HWDataContext context, int QuizSessionHeaderId, int CurrentSequenceNumber)
+        public QuizViewModel(HWDataContext context, int QuizSessionHeaderId, int CurrentSequenceNumber)
         {
             _context = context;
             Header = _context.QuizSessionHeaders.Where(o => o.QuizSessionHeaderId == QuizSessionHeaderId).Include("QuizSessionDetails").FirstOrDefault();
