@@ -123,44 +123,41 @@ namespace HotWork.Models
         /// </summary>
         public int? CreateQuiz(int CandidateId, int QuizId, int NumberOfQuestions, int PassMark)
         {
-            QuizSessionHeader _QuizSessionHeader;
-
-            _QuizSessionHeader = new QuizSessionHeader(CandidateId, QuizId, NumberOfQuestions, PassMark);
-            _context.QuizSessionHeaders.Add(_QuizSessionHeader);
+            Header = new QuizSessionHeader(CandidateId, QuizId, NumberOfQuestions, PassMark);
+            _context.QuizSessionHeaders.Add(Header);
             _context.SaveChanges();
-            Header = _QuizSessionHeader;
 
             if (Header == null)
                 return null;
 
             // Questions are drawn only from those with QuizId 0.
-            var MandatoryQuestions = _context.Questions.Where(o => o.QuizId == 0).AsEnumerable();
+            var QuizQuestions = _context.Questions.Where(o => o.QuizId == 0).AsEnumerable();
 
             // Mandatory and optional questions are each shuffled by ordering on new Guids, and the
             // optional list is appended, so Take fills up with mandatory questions first. For
             // example, with 4 mandatory, 20 optional and a count of 10, the quiz gets all 4
             // mandatory plus 6 random optional questions.
-            List<QuizSessionDetail> list = MandatoryQuestions.Where(k => k.IsMandatory.GetValueOrDefault(false) == true).Select(o => new QuizSessionDetail
+            List<QuizSessionDetail> questionDetails = QuizQuestions.Where(k => k.IsMandatory.GetValueOrDefault(false) == true).Select(o => new QuizSessionDetail
             {
                 QuestionId = o.QuestionId
             }).OrderBy(o => Guid.NewGuid()).ToList();
-            List<QuizSessionDetail> list1 = MandatoryQuestions.Where(k => k.IsMandatory.GetValueOrDefault(false) == false).Select(o => new QuizSessionDetail
+            List<QuizSessionDetail> optionalDetails = QuizQuestions.Where(k => k.IsMandatory.GetValueOrDefault(false) == false).Select(o => new QuizSessionDetail
             {
                 QuestionId = o.QuestionId
             }).OrderBy(o => Guid.NewGuid()).ToList();
 
-            if (list1 != null)
-                list.AddRange(list1);
+            if (optionalDetails != null)
+                questionDetails.AddRange(optionalDetails);
 
             // Shuffles again so mandatory questions don't always come first. A null count gives 0,
             // which means no questions. The query is lazy, so each enumeration reorders it but
-            // returns the same objects from list; the sequence numbers set in the first loop stay
-            // with their items.
-            var input = Enumerable.Take(list, Header.NumberOfQuestions.GetValueOrDefault()).OrderBy(o => Guid.NewGuid());
+            // returns the same objects from questionDetails; the sequence numbers set in the first
+            // loop stay with their items.
+            var chosenDetails = Enumerable.Take(questionDetails, Header.NumberOfQuestions.GetValueOrDefault()).OrderBy(o => Guid.NewGuid());
 
             int num;
             num = 0;
-            foreach (QuizSessionDetail item in input)
+            foreach (QuizSessionDetail item in chosenDetails)
             {
                 // Numbers the details 1 to n in shuffled order; the constructor looks a question
                 // up by this number.
@@ -178,7 +175,7 @@ namespace HotWork.Models
                 }
             }
 
-            foreach (QuizSessionDetail item in input)
+            foreach (QuizSessionDetail item in chosenDetails)
             {
                 // Attaches the details to the header, so the single SaveChanges below inserts the
                 // details and their answer rows together.
