@@ -75,9 +75,9 @@ public class HomeController : Controller
         if (!AdminSignedIn()) return Redirect("~/Home/Login");
         DataService.InsurerLogoName = "member-logos/"+ id;
         try {
-            var admins = _context.Admins.FirstOrDefault();
-            admins.CompanyLogo2 = DataService.InsurerLogoName;
-            _context.Admins.Update(admins);
+            var admin = _context.Admins.FirstOrDefault();
+            admin.CompanyLogo2 = DataService.InsurerLogoName;
+            _context.Admins.Update(admin);
             _context.SaveChanges();
 
         }
@@ -116,8 +116,8 @@ public class HomeController : Controller
             this._logger.LogInformation("Resetting QSH records.");
 
             if (_context.Admins.Count() > 1) {
-                System.Linq.IQueryable<Data.Admin> xx = _context.Admins.Skip(1);
-                _context.Admins.RemoveRange(xx);
+                System.Linq.IQueryable<Data.Admin> excessAdmins = _context.Admins.Skip(1);
+                _context.Admins.RemoveRange(excessAdmins);
                 _context.SaveChanges();
                 this._logger.LogInformation("More than one record found ... deleting excess records.");    
             }
@@ -138,15 +138,15 @@ public class HomeController : Controller
                 this._logger.LogInformation("No records found ... setting up a default record.");
             }
 
-            var insurerSession = Configuration["Branding:Logo"];
-            if (!string.IsNullOrEmpty(insurerSession) && System.IO.File.Exists(ResourcesFilePath + insurerSession))
+            var insurerLogo = Configuration["Branding:Logo"];
+            if (!string.IsNullOrEmpty(insurerLogo) && System.IO.File.Exists(ResourcesFilePath + insurerLogo))
             {
-             this._logger.LogInformation($"Branding Present{ResourcesFilePath + insurerSession}") ;   
-                DataService.InsurerLogoName = insurerSession;
+             this._logger.LogInformation($"Branding Present{ResourcesFilePath + insurerLogo}") ;   
+                DataService.InsurerLogoName = insurerLogo;
             }
             else
             {
-             this._logger.LogInformation($"Branding not present {ResourcesFilePath + insurerSession}");    
+             this._logger.LogInformation($"Branding not present {ResourcesFilePath + insurerLogo}");    
                 var storedLogo = _context.Admins.Select(o => o.CompanyLogo2).FirstOrDefault();
                 DataService.InsurerLogoName = string.IsNullOrEmpty(storedLogo) ? "GenericInsuranceLogo.png" : storedLogo;
             }
@@ -197,7 +197,7 @@ public class HomeController : Controller
 
                 if(!string.IsNullOrEmpty(admin2.CompanyLogo1))
                 {
-                    DataService.CompanyLogoName = @admin2.CompanyLogo1;
+                    DataService.CompanyLogoName = admin2.CompanyLogo1;
                 }
                 DataService.NumberOfQuestions = admin2.NumberOfQuestions;
                 DataService.PassMark = admin2.PassMark;
@@ -350,7 +350,7 @@ public class HomeController : Controller
 
             if (admin != null && !string.IsNullOrEmpty(admin.CompanyLogo1))
             {
-                DataService.CompanyLogoName = @admin.CompanyLogo1;
+                DataService.CompanyLogoName = admin.CompanyLogo1;
                 DataService.NumberOfQuestions = admin.NumberOfQuestions;
                 DataService.PassMark = admin.PassMark;
             }
@@ -465,7 +465,7 @@ public class HomeController : Controller
             }
             else
             {
-                ViewData["PhotoUri"] = (c.PhotoUri);
+                ViewData["PhotoUri"] = c.PhotoUri;
             }
 
             DataService.CurrentUserId = c.CandidateId;
@@ -498,16 +498,16 @@ public class HomeController : Controller
     {
         try
         {
-            var qsd = _context.QuizSessionDetails.Where(o => o.QuizSessionDetailId == q.QuizSessionDetailId).Include("QuizSessionDetailAnswers");
-            var qsda = qsd.FirstOrDefault();
+            var detailQuery = _context.QuizSessionDetails.Where(o => o.QuizSessionDetailId == q.QuizSessionDetailId).Include("QuizSessionDetailAnswers");
+            var detail = detailQuery.FirstOrDefault();
 
-            foreach (var x in qsda.QuizSessionDetailAnswers)
+            foreach (var detailAnswer in detail.QuizSessionDetailAnswers)
             {
-                x.IsSelected = q.AnswerHelperItems.Where(o => o.QuizSessionDetailAnswerId == x.QuizSessionDetailAnswerId).
+                detailAnswer.IsSelected = q.AnswerHelperItems.Where(o => o.QuizSessionDetailAnswerId == detailAnswer.QuizSessionDetailAnswerId).
                 Select(o => o.IsSelected).FirstOrDefault();
             }
 
-            _context.QuizSessionDetails.Update(qsda);
+            _context.QuizSessionDetails.Update(detail);
             _context.SaveChanges();
 
             var quizViewModel = new QuizViewModel(_context, DataService.CurrentQuizSessionHeaderId.Value, DataService.CurrentQuestionNumber.Value);
@@ -554,13 +554,13 @@ public class HomeController : Controller
                 vm = new QuizViewModel(_context);
                 var NumberOfQuestions = DataService.NumberOfQuestions;
                 var PassMark = DataService.PassMark;
-                int Numbquestions = 0;
-                int Pmark = 0;
-                int.TryParse(NumberOfQuestions, out Numbquestions);
-                int.TryParse(PassMark, out Pmark);
+                int iNumberOfQuestions = 0;
+                int iPassMark = 0;
+                int.TryParse(NumberOfQuestions, out iNumberOfQuestions);
+                int.TryParse(PassMark, out iPassMark);
 
                 DataService.CurrentQuizSessionHeaderId = vm.CreateQuiz(DataService.CurrentUserId.Value, 0,
-                Numbquestions, Pmark);
+                iNumberOfQuestions, iPassMark);
 
                 DataService.CurrentQuestionId = 0;
 
@@ -576,7 +576,7 @@ public class HomeController : Controller
             }
 
 
-            var x = new QuizHelperItem
+            var quizHelperItem = new QuizHelperItem
             {
                 CurrentQuestionId = vm.CurrentQuestionId,
                 CurrentSequenceNumber = vm.CurrentSequenceNumber,
@@ -589,7 +589,7 @@ public class HomeController : Controller
             DataService.CurrentQuizSessionHeaderId = vm.Header.QuizSessionHeaderId;
             DataService.CurrentQuestionId = vm.Question.QuestionId;
             DataService.CurrentQuestionNumber = vm.CurrentSequenceNumber;
-            return View("Quiz/Quiz", x);
+            return View("Quiz/Quiz", quizHelperItem);
         }
         catch (Exception e)
         {
@@ -600,7 +600,7 @@ public class HomeController : Controller
     public IActionResult Login()
     {
         Process currentProcess = Process.GetCurrentProcess();
-        ViewBag.PID = string.Format("{0}-{1}", currentProcess.Id, currentProcess.ProcessName); ;
+        ViewBag.PID = string.Format("{0}-{1}", currentProcess.Id, currentProcess.ProcessName);
         
         return View("Admin/Login");
     }
@@ -733,7 +733,7 @@ public class HomeController : Controller
         }
 
         Func<string, string> quoted = v => "\"" + v?.Replace("\"", "\"\"") + "\"";
-        string s = string.Format("{1},{2},{3},{4},{5},{6},{7},{8},certificate_{9}.jpg,{10},{11},{12},{0}", Environment.NewLine,
+        string reportLine = string.Format("{1},{2},{3},{4},{5},{6},{7},{8},certificate_{9}.jpg,{10},{11},{12},{0}", Environment.NewLine,
         scoreVM.Candidate.CandidateId,
         quoted(scoreVM.Candidate.FirstName),
         quoted(scoreVM.Candidate.LastName),
@@ -749,47 +749,47 @@ public class HomeController : Controller
 
         );
         _logger.LogInformation("Writing to file....");
-        System.IO.File.AppendAllText(Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments) + @"\HotWork\UserFiles\hotworkreport.csv", s);
+        System.IO.File.AppendAllText(Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments) + @"\HotWork\UserFiles\hotworkreport.csv", reportLine);
 
 
         int width = 1240, height = 1754;
-        var certfile = "./wwwroot/resources/A4.jpeg";
+        var certfile = ResourcesFilePath + "A4.jpeg";
 
-        var logofile = "./wwwroot/resources/" + DataService.InsurerLogoName;
+        var logofile = ResourcesFilePath + DataService.InsurerLogoName;
         string candidateFilePath = "";
         if (scoreVM.Candidate.PhotoUri == null || scoreVM.Candidate.PhotoUri == string.Empty)
         {
-            candidateFilePath = "./wwwroot/resources/PhotoBlank.jpg";
+            candidateFilePath = ResourcesFilePath + "PhotoBlank.jpg";
         }
         else
         {
-            candidateFilePath = "./wwwroot/userphoto/" + scoreVM.Candidate.PhotoUri;
+            candidateFilePath = UserPhotoFilePath + scoreVM.Candidate.PhotoUri;
         }
 
         string companyFilePath = string.Empty;
         if (admin.CompanyLogo1 == string.Empty || admin.CompanyLogo1 == null)
         {
-            companyFilePath = "./wwwroot/resources/Logo1.jpg";
+            companyFilePath = ResourcesFilePath + "Logo1.jpg";
         }
         else
         {
-            companyFilePath = "./wwwroot/resources/" + admin.CompanyLogo1;
+            companyFilePath = ResourcesFilePath + admin.CompanyLogo1;
         }
 
         var name = $"{scoreVM.Candidate.FirstName} {scoreVM.Candidate.LastName}";
         var signature = $"{admin.SiteContactName}";
         var company = $"{admin.CompanyName}";
         var site = $"{admin.Address3}";
-        var stele = $"{admin.EmergencyTelephoneNumber}";
-        var montsVal = admin.TestLifeSpanMonths;
+        var siteTelephone = $"{admin.EmergencyTelephoneNumber}";
+        var expiryMonths = admin.TestLifeSpanMonths;
         var finalpath = Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments) + @"\HotWork\UserFiles\certificate_" + candidate.CandidateId.ToString() + ".jpg";
         var result = string.Empty;
         try
         {
             result = CertificateFactory.MakeCertificate(width, height, name, signature,
-            company, site, stele, certfile, logofile,
-            candidateFilePath, companyFilePath, montsVal, finalpath);
-            System.IO.File.Copy(finalpath, "./wwwroot/userphoto/certificate_" + candidate.CandidateId.ToString() + ".jpg", true);
+            company, site, siteTelephone, certfile, logofile,
+            candidateFilePath, companyFilePath, expiryMonths, finalpath);
+            System.IO.File.Copy(finalpath, UserPhotoFilePath + "certificate_" + candidate.CandidateId.ToString() + ".jpg", true);
 
         }
         catch (Exception err)
@@ -842,7 +842,7 @@ public class HomeController : Controller
         }
         else
         {
-            ViewData["PhotoUri"] = (c.PhotoUri);
+            ViewData["PhotoUri"] = c.PhotoUri;
         }
 
 
@@ -863,8 +863,8 @@ public class HomeController : Controller
             try
             {
 
-                var p2 = p1.Substring(23, p1.Length - 23);
-                var bytes = Convert.FromBase64String(p2);
+                var base64 = p1.Substring(23, p1.Length - 23);
+                var bytes = Convert.FromBase64String(base64);
                 if (bytes.Length > 0)
                 {
                     Guid g = Guid.NewGuid();
@@ -884,8 +884,8 @@ public class HomeController : Controller
                         var width = image.Width;
                         var height = image.Height;
 
-                        using var bitmap = new System.Drawing.Bitmap(200, 300);
-                        var g2 = Graphics.FromImage(bitmap);
+                        using var bitmap = new System.Drawing.Bitmap((int)targetWidth, (int)targetHeight);
+                        var graphics = Graphics.FromImage(bitmap);
 
 
                         var p = new Point
@@ -900,7 +900,7 @@ public class HomeController : Controller
                         try
                         {
 
-                            g2.DrawImage(image, 0, 0,
+                            graphics.DrawImage(image, 0, 0,
                              new System.Drawing.Rectangle(
                                 Convert.ToInt32(p.x), Convert.ToInt32(p.y),
                                 (int)targetWidth, (int)targetHeight),
@@ -909,13 +909,13 @@ public class HomeController : Controller
                         }
                         catch (Exception e)
                         {
-                            g2 = Graphics.FromImage(bitmap);
+                            graphics = Graphics.FromImage(bitmap);
                             _logger.LogInformation("-->" + e.Message);
                         }
 
 
 
-                        g2.Dispose();
+                        graphics.Dispose();
                         candidate.PhotoUri = filename + ".jpg";
                         _logger.LogInformation(UserPhotoFilePath + filename + ".jpg");
                         bitmap.Save(UserPhotoFilePath + filename + ".jpg", ImageFormat.Jpeg);
