@@ -49,11 +49,7 @@ namespace HotWork
                 {
                     iExpiryMonths = 12;
                 }
-                var sJobExpireDate = DateTime.Now.AddMonths(Convert.ToInt32(iExpiryMonths)).ToString("dd MMMM yyyy");
-                using StringFormat format = new StringFormat();
-                format.Alignment = StringAlignment.Center;
-                format.LineAlignment = StringAlignment.Center;
-
+                var sJobExpireDate = DateTime.Now.AddMonths(iExpiryMonths).ToString("dd MMMM yyyy");
                 // Centres text horizontally only, so each string starts at the top edge of its
                 // rectangle.
                 using StringFormat format2 = new StringFormat();
@@ -90,8 +86,6 @@ namespace HotWork
                 RectangleF rect7 = new RectangleF(65, 1380, 400, HIGH);
 
                 graphics.DrawString(sJobExpireDate, fnt, Brushes.Black, rect7, format2);
-
-                RectangleF rect = new RectangleF(500, 500, 100, 100);
 
                 // Both logos are fitted inside 300×100 at y=1600. The insurer logo sits at x=70,
                 // and the company logo ends 75 pixels from the right edge, placed using its scaled
@@ -139,8 +133,7 @@ namespace HotWork
             { 
                 // On any failure this returns a blank bitmap the full size of the box instead of
                 // throwing.
-                Image newImage = new Bitmap(maxWidth,maxHeight);
-                return newImage;
+                return new Bitmap(maxWidth,maxHeight);
             }
         }
         /// <summary>
@@ -151,18 +144,17 @@ namespace HotWork
         {
             try
             {
-                Image originalImage = null;
+                Image scaledImage = null;
                 ImageFormat format = null;
-                using (Image originalImage1 = Image.FromFile(ImagePath))
+                using (Image originalImage = Image.FromFile(ImagePath))
                 {
-                    format = originalImage1.RawFormat;
+                    format = originalImage.RawFormat;
                     // The scaled copy is made inside the using block, so the file that
                     // Image.FromFile holds open is released before Save writes to the same path.
-                    Image image = ScaleImage(originalImage1, maxWidth, maxHeight);
-                    originalImage = image;
+                    scaledImage = ScaleImage(originalImage, maxWidth, maxHeight);
                 }
-                using (originalImage)
-                    originalImage.Save(ImagePath, format);
+                using (scaledImage)
+                    scaledImage.Save(ImagePath, format);
             }
             catch (Exception ex)
             {
